@@ -1,0 +1,12 @@
+using System;
+
+namespace Messages.Exceptions
+{
+    public class InvalidAccessTokenException : Exception
+    {
+        public InvalidAccessTokenException()
+            : base("The access token is empty.")
+        {
+        }
+    }
+}
