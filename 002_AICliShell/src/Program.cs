@@ -184,6 +184,7 @@ namespace AI.Cli.Shell
 					throw;
 				}
 
+				Console.WriteLine(ex.Message);
 				return exitCode;
 			}
 		}
