@@ -89,11 +89,8 @@ namespace AI.Enterprise.Contracts.ApiException
             : base($"{(int)statusCode} {errorModel.ErrorCode}: {errorModel.Message}")
         {
             ErrorModel = errorModel;
-            StatusCode = statusCode;
         }
 
         public ErrorModel ErrorModel { get; }
-
-        public HttpStatusCode StatusCode { get; }
     }
 }

@@ -44,7 +44,13 @@ namespace AI.Enterprise.IssueTracker.Entities
 
         #endregion
 
+        #region Methods
+
         public override string ToString() => _value;
+
+        #endregion
+
+        #region JsonConverter
 
         /// <summary>
         /// Reads and writes the name as a JSON string; JSON null is default(FieldName).
@@ -59,5 +65,7 @@ namespace AI.Enterprise.IssueTracker.Entities
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
                 writer.WriteValue(((FieldName)value)._value);
         }
+
+        #endregion
     }
 }

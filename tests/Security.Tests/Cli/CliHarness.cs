@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.IO;
@@ -38,15 +39,26 @@ namespace Security.Tests.Cli
 
         internal static string Output(string project, string dll) => Path.Combine(Root, project, "bin", Configuration, "net10.0", dll);
 
-        internal static Process Start(string dll, System.Collections.Generic.IEnumerable<string> args, string home = null)
+        /// <summary>
+        /// Starts the dll with dotnet; both output streams are read into <paramref name="output"/>
+        /// as they come, so a full pipe never blocks the process.
+        /// </summary>
+        internal static Process Start(string dll, IEnumerable<string> args, StringBuilder output, string home = null)
         {
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(dll);
             foreach (var arg in args)
                 start.ArgumentList.Add(arg);
             if (home != null)
                 start.Environment["HOME"] = home;
-            return Process.Start(start);
+
+            var process = Process.Start(start);
+            DataReceivedEventHandler collect = (_, e) => { lock (output) output.AppendLine(e.Data); };
+            process.OutputDataReceived += collect;
+            process.ErrorDataReceived += collect;
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
         }
     }
 
@@ -55,6 +67,7 @@ namespace Security.Tests.Cli
     /// </summary>
     internal sealed class StubServer : IDisposable
     {
+        private readonly StringBuilder _log = new StringBuilder();
         private readonly Process _process;
         private readonly HttpClient _http = new HttpClient();
 
@@ -65,7 +78,7 @@ namespace Security.Tests.Cli
             Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            _process = Build.Start(Build.Output("stubs/Server", "EnterpriseServer.dll"), new[] { "--urls", Url, "--Stub:StepDelayMilliseconds=100" }.Concat(settings));
+            _process = Build.Start(Build.Output("stubs/Server", "EnterpriseServer.dll"), new[] { "--urls", Url, "--Stub:StepDelayMilliseconds=100" }.Concat(settings), _log);
             _http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "test-token");
             for (var i = 0; i < 150 && !_process.HasExited; i++)
             {
@@ -79,7 +92,10 @@ namespace Security.Tests.Cli
                     Thread.Sleep(200);
                 }
             }
-            throw new TimeoutException("The stand-in server did not start: " + (_process.HasExited ? _process.StandardError.ReadToEnd() : ""));
+            string log;
+            lock (_log)
+                log = _log.ToString();
+            throw new TimeoutException("The stand-in server did not start: " + log);
         }
 
         public string Url { get; }
@@ -96,7 +112,7 @@ namespace Security.Tests.Cli
     }
 
     /// <summary>
-    /// One aisa process with its own HOME; output collects stdout as it comes.
+    /// One aisa process with its own HOME; Output holds what it has printed so far.
     /// </summary>
     internal sealed class Aisa
     {
@@ -105,13 +121,8 @@ namespace Security.Tests.Cli
 
         public Aisa(string home, params string[] args)
         {
-            Home = home;
-            _process = Build.Start(Build.Output("002_AICliShell", "aisa.dll"), args, home);
-            _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _process.BeginOutputReadLine();
+            _process = Build.Start(Build.Output("002_AICliShell", "aisa.dll"), args, _output, home);
         }
-
-        public string Home { get; }
 
         public string Output
         {

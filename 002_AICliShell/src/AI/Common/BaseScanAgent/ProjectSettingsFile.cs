@@ -16,10 +16,8 @@ namespace AI.Common.BaseScanAgent
         /// </summary>
         public void SetDefaults()
         {
-            SendEmailWithReportsAfterScan = false;
-            CompressReport                = false;
-            ConsiderPreviousScan          = true;
-            PmPatterns                    = new List<string>();
+            ConsiderPreviousScan = true;
+            PmPatterns           = new List<string>();
         }
 
         /// <summary>

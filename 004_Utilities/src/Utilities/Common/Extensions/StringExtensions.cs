@@ -1,3 +1,5 @@
+using System;
+
 namespace Utilities.Common.Extensions
 {
     /// <summary>
@@ -12,7 +14,7 @@ namespace Utilities.Common.Extensions
         /// <summary>
         /// Ordinal comparison; two nulls are equal, and null never equals a string.
         /// </summary>
-        public static bool OrdinalEquals(this string value, string other) => string.Equals(value, other, System.StringComparison.Ordinal);
+        public static bool OrdinalEquals(this string value, string other) => string.Equals(value, other, StringComparison.Ordinal);
 
         #endregion
     }
