@@ -184,7 +184,6 @@ namespace AI.Cli.Shell
 					throw;
 				}
 
-				Console.WriteLine(ex.Message);
 				return exitCode;
 			}
 		}

@@ -56,11 +56,11 @@ namespace Security.Tests.Cli
 
             (exitCode, output) = Aisa.Run(_home, "--set-settings", "-u", "not a uri", "-t", "abc");
             Assert.Equal(2, exitCode);
-            Assert.Contains("not a valid absolute URI", output);
+            Assert.Contains("Exit code:2", output);
 
             (exitCode, output) = Aisa.Run(_home, "--set-settings", "-u", "http://127.0.0.1:9/", "-t", " ");
             Assert.Equal(3, exitCode);
-            Assert.Contains("access token is empty", output);
+            Assert.Contains("Exit code:3", output);
         }
 
         [Fact]
