@@ -22,10 +22,7 @@ namespace AI.Common.BaseScanAgent
 
         public abstract Task<IFlowProcessor> CreateAsync(string scanDirectory, string politicsPath, string reportsFolder = null, string reports = null, bool saveReportsOnServer = false);
 
-        public virtual void LogError(Exception ex)
-        {
-            Console.WriteLine(ex.Message);
-        }
+        public abstract void LogError(Exception ex);
 
         /// <summary>
         /// Merges the settings file's JSON with what the server already has for the project.
