@@ -50,11 +50,24 @@ namespace AI.Enterprise.IssueTracker.Entities
         {
         } // Ticket
 
-        [MessagePack.SerializationConstructor, JsonConstructor]
+        [JsonConstructor]
         public Ticket(IEnumerable<FieldInfo> fields)
         {
             // Duplicate field names make ToDictionary throw, and null input gives an empty ticket.
             _fieldsByName = fields?.ToDictionary(x => x.Name) ?? new Dictionary<FieldName, FieldInfo>();
+        } // Ticket
+
+        /// <summary>
+        /// MessagePack matches the parameters of an integer-keyed constructor to the keys by
+        /// position, so this one takes keys 0 to 3 in order.
+        /// </summary>
+        [MessagePack.SerializationConstructor]
+        public Ticket(string key, string project, string ticketType, IReadOnlyCollection<FieldInfo> fields)
+            : this(fields)
+        {
+            Key        = key;
+            Project    = project;
+            TicketType = ticketType;
         } // Ticket
 
         #endregion

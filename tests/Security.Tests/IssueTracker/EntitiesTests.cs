@@ -47,9 +47,11 @@ namespace Security.Tests.IssueTracker
             Assert.Equal(template, Pack(template));
 
             var ticket = new Ticket(new[] { field }) { Key = "T-1", Project = "P", TicketType = "Bug" };
-            var ticketCopy = Json(ticket);
-            Assert.Equal("T-1", ticketCopy.Key);
-            Assert.Equal(field, ticketCopy[(FieldName)"Summary"]);
+            foreach (var ticketCopy in new[] { Json(ticket), Pack(ticket) })
+            {
+                Assert.Equal(("T-1", "P", "Bug"), (ticketCopy.Key, ticketCopy.Project, ticketCopy.TicketType));
+                Assert.Equal(field, ticketCopy[(FieldName)"Summary"]);
+            }
 
             var tracker = Pack(Json(new Tracker { Type = TrackerType.Jira, AuthType = new[] { AuthType.Token } }));
             Assert.Equal(TrackerType.Jira, tracker.Type);
