@@ -52,6 +52,12 @@ namespace Security.Tests.Utilities
         }
 
         [Fact]
+        public void FileUrlBecomesItsDecodedPathKeepingPlusSigns()
+        {
+            Assert.Equal("/tmp/a+b c.txt", "file:///tmp/a+b%20c.txt".GetUrlAbsolutePath());
+        }
+
+        [Fact]
         public void WildcardBecomesAnAnchoredRegexForOneFileName()
         {
             var regex = PathEx.WildcardToRegex("*.txt|?.log");

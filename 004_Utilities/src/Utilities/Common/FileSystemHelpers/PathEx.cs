@@ -64,7 +64,7 @@ namespace Utilities.Common.FileSystemHelpers
         /// <returns>Decoded <see cref="Uri.AbsolutePath"/> of the <paramref name="path"/>, or <paramref name="path"/>, if <paramref name="path"/> is null or whitespace</returns>
         public static string GetUrlAbsolutePath(this string path)
         {
-            return path.IsNullOrWhiteSpace() ? path : WebUtility.UrlDecode(new Uri(path).AbsolutePath);
+            return path.IsNullOrWhiteSpace() ? path : Uri.UnescapeDataString(new Uri(path).AbsolutePath);
         }
 
         #endregion
