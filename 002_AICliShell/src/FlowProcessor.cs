@@ -72,13 +72,15 @@ namespace AI.Cli.Shell
             }
             catch (EnterpriseApiException ex)
             {
-                // Any other API error is swallowed here, leaving _scanResultId empty; subscribing
-                // is then skipped and the wait loop only ends through StopAsync.
+                // Any other API error is rethrown, so the runner reports it instead of waiting for a
+                // scan that never started.
                 if (ex.ErrorModel.ErrorCode == ApiErrorType.NoActiveScanAgents)
                 {
                     Console.WriteLine("Active scan agents not found");
                     return 28;
                 }
+
+                throw;
             }
 
             _scanProgressLogAction("Scan was sent to queue.");

@@ -91,6 +91,7 @@ namespace AI.Cli.Shell
 							exitCode = SetSettings(args);
 							if (exitCode != ExitCodeSuccess)
 							{
+								Console.WriteLine("Exit code:" + exitCode);
 								return exitCode;
 							}
 						}
@@ -111,15 +112,12 @@ namespace AI.Cli.Shell
 
 						ScanProcessor processor = servicesProvider.GetRequiredService<ScanProcessor>();
 
-						// Results of a faulted task are left unread here, so a failed run keeps
-						// exit code 1000 unless the await rethrows into the catch below.
+						// A faulted task rethrows its own exception here, so the catch below logs it
+						// and maps it to its exit code.
 						await ScanConsoleRunner.RunAsync(processor, CommandParameters.NeedRestoreSources, (exception, s) => NLog.LogManager.GetCurrentClassLogger().Error(exception, s))
 							.ContinueWith(t =>
 							{
-								if (t.Exception == null)
-								{
-									exitCode = t.Result;
-								}
+								exitCode = t.GetAwaiter().GetResult();
 							}, TaskScheduler.Default);
 					}
 				}
