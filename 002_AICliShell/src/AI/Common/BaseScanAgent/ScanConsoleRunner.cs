@@ -57,7 +57,8 @@ namespace AI.Common.BaseScanAgent
         }
 
         /// <summary>
-        /// Runs the scan; an error is logged through both callbacks and becomes its exit code.
+        /// Runs the scan; an error is logged through the callback and the processor, and becomes its
+        /// exit code.
         /// </summary>
         public static async Task<int> RunAsync(BaseScanProcessor processor, bool needRestoreSources, Action<Exception, string> logError)
         {
