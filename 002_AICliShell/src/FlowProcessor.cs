@@ -38,12 +38,12 @@ namespace AI.Cli.Shell
         private Project _project;
         private readonly bool _noWait;
         private readonly bool _isIncremental;
-        private readonly string _politicsPath;
+        private readonly string _policiesPath;
         private readonly string _scanDirectory;
         private readonly string _reports;
         private readonly string _reportsFolder;
 
-        public FlowProcessor(ApiClientFacade apiFacade, Action<string> scanProgressLogAction, bool noWait, IDictionary<string, string> additionalParameters, bool isIncremental, string scanDirectory, string politicsPath, string reports, string reportsFolder)
+        public FlowProcessor(ApiClientFacade apiFacade, Action<string> scanProgressLogAction, bool noWait, IDictionary<string, string> additionalParameters, bool isIncremental, string scanDirectory, string policiesPath, string reports, string reportsFolder)
         {
             _apiFacade = apiFacade;
             _scanProgressLogAction = scanProgressLogAction;
@@ -51,7 +51,7 @@ namespace AI.Cli.Shell
             _additionalParameters = additionalParameters;
             _isIncremental = isIncremental;
             _scanDirectory = scanDirectory;
-            _politicsPath = politicsPath;
+            _policiesPath = policiesPath;
             _reports = reports;
             _reportsFolder = reportsFolder;
         }
@@ -67,8 +67,7 @@ namespace AI.Cli.Shell
 
             try
             {
-                var scanResultId = await _apiFacade.ScanApiClient.StartScanAsync(_project.Id, _isIncremental ? ScanType.Incremental : ScanType.Full, _additionalParameters);
-                _scanResultId = scanResultId;
+                _scanResultId = await _apiFacade.ScanApiClient.StartScanAsync(_project.Id, _isIncremental ? ScanType.Incremental : ScanType.Full, _additionalParameters);
             }
             catch (EnterpriseApiException ex)
             {
@@ -143,21 +142,19 @@ namespace AI.Cli.Shell
             {
                 var newSettings = new ScanSettings();
                 newSettings.UpdateFrom(settings);
-                // Requires settings to be a ScanSettings at runtime; otherwise the cast throws
-                // InvalidCastException.
-                newSettings.SendEmailWithReportsAfterScan = ((ScanSettings)settings).SendEmailWithReportsAfterScan;
-                newSettings.CompressReport = ((ScanSettings)settings).CompressReport;
-                newSettings.ConsiderPreviousScan = ((ScanSettings)settings).ConsiderPreviousScan;
+                newSettings.SendEmailWithReportsAfterScan = settings.SendEmailWithReportsAfterScan;
+                newSettings.CompressReport = settings.CompressReport;
+                newSettings.ConsiderPreviousScan = settings.ConsiderPreviousScan;
                 project = await _apiFacade.ProjectApiClient.CreateProjectAsync(settings.ProjectName, newSettings);
             }
             else
             {
-                var networkSettings = await _apiFacade.ProjectApiClient.GetScanSettingsAsync(project.Id, project.SettingsId);
-                networkSettings.UpdateFrom(settings);
-                networkSettings.Common.SendEmailWithReportsAfterScan = ((ScanSettings)settings).SendEmailWithReportsAfterScan;
-                networkSettings.Common.CompressReport = ((ScanSettings)settings).CompressReport;
-                networkSettings.Common.ConsiderPreviousScan = ((ScanSettings)settings).ConsiderPreviousScan;
-                await _apiFacade.ProjectApiClient.UpdateScanSettingsAsync(project.Id, networkSettings);
+                var serverSettings = await _apiFacade.ProjectApiClient.GetScanSettingsAsync(project.Id, project.SettingsId);
+                serverSettings.UpdateFrom(settings);
+                serverSettings.Common.SendEmailWithReportsAfterScan = settings.SendEmailWithReportsAfterScan;
+                serverSettings.Common.CompressReport = settings.CompressReport;
+                serverSettings.Common.ConsiderPreviousScan = settings.ConsiderPreviousScan;
+                await _apiFacade.ProjectApiClient.UpdateScanSettingsAsync(project.Id, serverSettings);
             }
         }
 
@@ -188,26 +185,26 @@ namespace AI.Cli.Shell
         private async Task LoadProjectAsync(string projectName)
         {
             Console.WriteLine("Loading project " + projectName);
-            var projectWithSettings = await _apiFacade.ProjectApiClient.GetProjectByNameWithoutDetailsAsync(projectName);
-            if (projectWithSettings == null)
+            var project = await _apiFacade.ProjectApiClient.GetProjectByNameWithoutDetailsAsync(projectName);
+            if (project == null)
             {
                 throw new ProjectNotFoundException("Project '" + projectName + "' not found.");
             }
 
-            _project = projectWithSettings;
+            _project = project;
             // Sources and scan start both depend on these settings, so this must run before
             // RefreshSourcesAsync.
             _projectSettings = await _apiFacade.ProjectApiClient.GetScanSettingsAsync(_project.Id, _project.SettingsId);
 
             // Policies are validated and stored before the scan starts; invalid policies abort the
             // run.
-            if (!string.IsNullOrWhiteSpace(_politicsPath))
+            if (!string.IsNullOrWhiteSpace(_policiesPath))
             {
-                await SavePoliciesAsync(_politicsPath);
+                await SavePoliciesAsync(_policiesPath);
             }
         }
 
-        private async Task RefreshSourcesAsync(CancellationToken ctx)
+        private async Task RefreshSourcesAsync(CancellationToken cancellationToken)
         {
             // A configured repository takes precedence; a local directory is uploaded only when
             // there is no source control setting.
@@ -223,14 +220,14 @@ namespace AI.Cli.Shell
 
                     _scanProgressLogAction($"Pull sources {stage}:{progress.Value}%");
                     return Task.CompletedTask;
-                }, ctx);
+                }, cancellationToken);
             }
             else if (!string.IsNullOrWhiteSpace(_scanDirectory))
             {
-                await _apiFacade.StoreClient.UploadSources(_project.Id, _scanDirectory, (int i) =>
+                await _apiFacade.StoreClient.UploadSources(_project.Id, _scanDirectory, (int progress) =>
                 {
-                    _scanProgressLogAction($"Upload sources {i}%");
-                }, ctx);
+                    _scanProgressLogAction($"Upload sources {progress}%");
+                }, cancellationToken);
             }
         }
 
@@ -358,11 +355,11 @@ namespace AI.Cli.Shell
             }
         }
 
-        internal static SecurityPolicy[] ParsePolicyRule(string jsn)
+        internal static SecurityPolicy[] ParsePolicyRule(string json)
         {
             // Blank or whitespace text gives null instead of a parse error.
-            return !string.IsNullOrWhiteSpace(jsn) ? 
-                JsonConvert.DeserializeObject<SecurityPolicy[]>(jsn) : 
+            return !string.IsNullOrWhiteSpace(json) ? 
+                JsonConvert.DeserializeObject<SecurityPolicy[]>(json) : 
                 null;
         }
     }

@@ -43,7 +43,7 @@ namespace AI.Cli.Shell
 		{
 			// Ctrl+C ends the process at once with exit code 100, so the mutex release and log
 			// shutdown below never run on that path.
-			Console.CancelKeyPress += delegate(object os, ConsoleCancelEventArgs e)
+			Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e)
 			{
 				Console.WriteLine("Exit code:" + ExitCodeAborted);
 				Environment.Exit(ExitCodeAborted);

@@ -53,7 +53,7 @@ namespace AI.Cli.Shell
             return CreateAsync(null, null);
         }
 
-        public override Task<IFlowProcessor> CreateAsync(string scanDirectory, string politicsPath, string reportsFolder = null, string reports = null, bool saveReportsOnServer = false)
+        public override Task<IFlowProcessor> CreateAsync(string scanDirectory, string policiesPath, string reportsFolder = null, string reports = null, bool saveReportsOnServer = false)
         {
             _logger.LogInformation("start");
             var additionalParameters = new Dictionary<string, string>();
@@ -71,7 +71,7 @@ namespace AI.Cli.Shell
                 }
             }
 
-            _processor = new FlowProcessor(_apiFacade, ScanProgressLogAction, CommandParameters.NoWait, additionalParameters, CommandParameters.Incremental, scanDirectory, politicsPath, reports, reportsFolder);
+            _processor = new FlowProcessor(_apiFacade, ScanProgressLogAction, CommandParameters.NoWait, additionalParameters, CommandParameters.Incremental, scanDirectory, policiesPath, reports, reportsFolder);
             return Task.FromResult<IFlowProcessor>(_processor);
         }
 
@@ -99,8 +99,8 @@ namespace AI.Cli.Shell
             {
                 if (jSettings.TryGetValue("ProjectName", out JToken value))
                 {
-                    var text = value.ToObject<string>();
-                    var project = await _apiFacade.ProjectApiClient.GetProjectByNameWithoutDetailsAsync(text);
+                    var projectName = value.ToObject<string>();
+                    var project = await _apiFacade.ProjectApiClient.GetProjectByNameWithoutDetailsAsync(projectName);
                     if (project != null)
                     {
                         settings = new ProjectSettingsFile();

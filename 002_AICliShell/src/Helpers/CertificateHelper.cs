@@ -27,10 +27,10 @@ namespace AI.Cli.Shell.Helpers
                 {
                     memoryStream.Seek(0, SeekOrigin.Begin);
                     var reader = new PemReader(sr);
-                    var r = reader.ReadObject();
+                    var key = reader.ReadObject();
                     // A key that does not parse as an RSA private CRT key gives a null argument to
                     // the conversion.
-                    return DotNetUtilities.ToRSA(r as RsaPrivateCrtKeyParameters);
+                    return DotNetUtilities.ToRSA(key as RsaPrivateCrtKeyParameters);
                 }
             }
 
@@ -54,13 +54,13 @@ namespace AI.Cli.Shell.Helpers
 
             // The footer is searched from the header onward, so its length is end index minus
             // start plus footer length.
-            var end = pemString.IndexOf(footer, start, StringComparison.Ordinal) - start + footer.Length;
-            if (end < 0)
+            var length = pemString.IndexOf(footer, start, StringComparison.Ordinal) - start + footer.Length;
+            if (length < 0)
             {
                 return null;
             }
 
-            return Encoding.UTF8.GetBytes(pemString.Substring(start, end));
+            return Encoding.UTF8.GetBytes(pemString.Substring(start, length));
         }
     }
 }

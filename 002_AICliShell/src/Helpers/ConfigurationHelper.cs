@@ -53,9 +53,7 @@ namespace AI.Cli.Shell.Helpers
                 NullValueHandling = NullValueHandling.Ignore
             }));
 
-            string exactThing = JsonConvert.SerializeObject(config, Formatting.Indented);
-
-            File.WriteAllText(appSettingsJsonFilePath, exactThing);
+            File.WriteAllText(appSettingsJsonFilePath, JsonConvert.SerializeObject(config, Formatting.Indented));
         }
         public static IConfigurationSection GetLogSection(IConfigurationRoot conf)
         {

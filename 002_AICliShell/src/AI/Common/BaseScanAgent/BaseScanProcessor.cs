@@ -20,7 +20,7 @@ namespace AI.Common.BaseScanAgent
 
         public abstract Task<IFlowProcessor> CreateAsync();
 
-        public abstract Task<IFlowProcessor> CreateAsync(string scanDirectory, string politicsPath, string reportsFolder = null, string reports = null, bool saveReportsOnServer = false);
+        public abstract Task<IFlowProcessor> CreateAsync(string scanDirectory, string policiesPath, string reportsFolder = null, string reports = null, bool saveReportsOnServer = false);
 
         public abstract void LogError(Exception ex);
 
@@ -33,12 +33,12 @@ namespace AI.Common.BaseScanAgent
         /// Reads the settings file, stores the merged settings on the server, then scans the
         /// project; returns the flow's exit code.
         /// </summary>
-        public async Task<int> RunScanAsync(string settingsFilePath, string scanDirectory, string politicsPath, string reportsFolder, string reports)
+        public async Task<int> RunScanAsync(string settingsFilePath, string scanDirectory, string policiesPath, string reportsFolder, string reports)
         {
             var json = File.ReadAllText(settingsFilePath);
             var settings = await GetSettingsWithStartupParametersAsync(json, JObject.Parse(json));
 
-            var flow = await CreateAsync(scanDirectory, politicsPath, reportsFolder, reports, !string.IsNullOrWhiteSpace(reports));
+            var flow = await CreateAsync(scanDirectory, policiesPath, reportsFolder, reports, !string.IsNullOrWhiteSpace(reports));
             flow.PrepareSettings(settings);
             await flow.ValidateAutocheckSettingsAsync(settings, true);
             await flow.UpdateProjectSettings(settings);
