@@ -130,7 +130,7 @@ namespace Utilities.Common.FileSystemHelpers
                     return @"\" + path.Substring(7, path.Length - 7);
                 // Drops the four characters "\\?\": "\\?\C:\x" gives "C:\x".
                 if (path.StartsWith(DOS_DEVICE_PATH_SPECIFIER))
-                    return path.Substring(4, path.Length - 4);
+                    return path.Substring(DOS_DEVICE_PATH_SPECIFIER.Length);
             }
             return path;
         }
@@ -223,14 +223,14 @@ namespace Utilities.Common.FileSystemHelpers
         /// <returns>The path without the leading current directory segments, or <paramref name="path"/> unchanged if there are none.</returns>
         public static string TrimStartCurrentDirectoryNotation(string path)
         {
-            const char slash = '.';
+            const char dot = '.';
 
             // Consumes leading "./" or ".\" pairs. "./.\a" gives "a", "./" and "." give empty,
             // "../a" stays unchanged, and "./../a" gives "../a".
             int index = 0;
             if (!path.IsNullOrWhiteSpace())
             {
-                while (path[index] == slash)
+                while (path[index] == dot)
                 {
                     ++index;
                     if (path.Length == index)
@@ -362,10 +362,10 @@ namespace Utilities.Common.FileSystemHelpers
         public static void MoveWithResolveDuplicates(string source, string destination, bool overwrite = true)
         {
             // slash cutting
-            string newDirSource = CutLastTrailingSlash(destination);
+            string destinationDir = CutLastTrailingSlash(destination);
             // create new directory if without this directory nothing to works
-            if (!Directory.Exists(newDirSource))
-                Directory.CreateDirectory(newDirSource);
+            if (!Directory.Exists(destinationDir))
+                Directory.CreateDirectory(destinationDir);
 
             // Files are copied, not moved. The source tree is deleted only after every file and
             // subfolder has been copied, so a failed copy leaves the source in place and the
@@ -404,11 +404,11 @@ namespace Utilities.Common.FileSystemHelpers
             // subdirectories copying
             foreach (string subdir in Directory.GetDirectories(dirSource))
             {
-                string fileName = Path.GetFileName(subdir);
-                string destFile = Path.Combine(destination, fileName);
+                string dirName = Path.GetFileName(subdir);
+                string destDir = Path.Combine(destination, dirName);
                 // Recursion merges each subfolder into the destination subfolder of the same name,
                 // using the same duplicate rule. It deletes that source subfolder on return.
-                MoveWithResolveDuplicates(subdir, destFile, overwrite);
+                MoveWithResolveDuplicates(subdir, destDir, overwrite);
             }
             // after copying old directory is removed
             Directory.Delete(dirSource, true);
@@ -572,10 +572,10 @@ namespace Utilities.Common.FileSystemHelpers
             if (wildcard.IsNullOrWhiteSpace()) 
                 return null;
 
-            string wildcard1 = wildcard.Trim();
+            string trimmedWildcard = wildcard.Trim();
             // Separators and ".." are rejected, so the wildcard can only describe a single file
             // name.
-            if (wildcard1.IndexOfAny(DirectorySeparatorChars) >= 0 || wildcard1.Contains(DIRECTORY_UP_COMMAND))
+            if (trimmedWildcard.IndexOfAny(DirectorySeparatorChars) >= 0 || trimmedWildcard.Contains(DIRECTORY_UP_COMMAND))
                 throw new ArgumentException("invalid filename wildcard", nameof(wildcard));
 
             StringBuilder builder = StringBuilderPool.Allocate();
@@ -584,7 +584,7 @@ namespace Utilities.Common.FileSystemHelpers
             {
                 // Escaping first turns "*", "?" and "|" into "\*", "\?" and "\|", which are then
                 // replaced. Every other metacharacter stays escaped.
-                builder.Append(Regex.Escape(wildcard1))
+                builder.Append(Regex.Escape(trimmedWildcard))
                        .Replace(@"\*", ".*")
                        .Replace(@"\?", ".")
                        .Replace(@"\|", "|");
