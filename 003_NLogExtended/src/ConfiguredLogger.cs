@@ -138,16 +138,16 @@ namespace NLog.Extended
 			}
 		}
 
-		public global::Logger.Common.ILogger Clone(string clonnedLoggerName)
+		public global::Logger.Common.ILogger Clone(string clonedLoggerName)
 		{
 			// The clone writes under the new name and gets only a snapshot of the properties;
 			// later changes to either logger do not reach the other.
-			var clonned = new ConfiguredLogger(LogManager.GetLogger(clonnedLoggerName));
+			var cloned = new ConfiguredLogger(LogManager.GetLogger(clonedLoggerName));
 			foreach(var property in _properties)
 			{
-				clonned.Properties[property.Key] = property.Value;
+				cloned.Properties[property.Key] = property.Value;
 			}
-			return clonned;
+			return cloned;
 		}
 
 		private void Log(LogLevel logLevel, string message)

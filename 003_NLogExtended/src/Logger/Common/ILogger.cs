@@ -37,6 +37,6 @@ namespace Logger.Common
 		/// </summary>
 		void UserAction(string message, bool force = false);
 
-		ILogger Clone(string clonnedLoggerName);
+		ILogger Clone(string clonedLoggerName);
 	}
 }
