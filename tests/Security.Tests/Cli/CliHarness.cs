@@ -121,7 +121,7 @@ namespace Security.Tests.Cli
 
         public Aisa(string home, params string[] args)
         {
-            _process = Build.Start(Build.Output("002_AICliShell", "aisa.dll"), args, _output, home);
+            _process = Build.Start(Build.Output("AICliShell", "aisa.dll"), args, _output, home);
         }
 
         public string Output
